@@ -41,6 +41,9 @@ public class HostTests
         Assert.Contains("Erro no comando X", texto);
         Assert.Contains("Traceback: falhou", texto);
         Assert.Contains("ERRO | Erro no comando X | " + rel, File.ReadAllText(Path.Combine(Log.Pasta, "LansaVex_ARQ.log")));
+        // Um segundo erro no mesmo segundo não apaga o relatório do primeiro.
+        Assert.NotEqual(rel, Log.Erro("Evento Y", "outro"));
+        Assert.Contains("Traceback: falhou", File.ReadAllText(rel, Encoding.UTF8));
     }
 
     [Fact]

@@ -89,8 +89,10 @@ public static class Log
 
     public static string Erro(string contexto, string detalhe)
     {
-        // Name has one-second resolution, so two errors in the same second overwrite one report.
-        string arq = System.IO.Path.Combine(Pasta, "LansaVex_ARQ_Erro_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".txt");
+        // Nome com resolução de um segundo: outro erro no mesmo segundo ganha _2, _3... em vez de sobrescrever.
+        string nome = System.IO.Path.Combine(Pasta, "LansaVex_ARQ_Erro_" + DateTime.Now.ToString("yyyyMMdd_HHmmss"));
+        string arq = nome + ".txt";
+        for (int n = 2; System.IO.File.Exists(arq); n++) arq = nome + "_" + n + ".txt";
         try { System.IO.File.WriteAllText(arq, "LansaVex ARQ 1.2.1" + "\r\n" + contexto + "\r\n\r\n" + detalhe, Encoding.UTF8); } catch { }
         Info("ERRO | " + contexto + " | " + arq);
         return arq;
