@@ -16,7 +16,7 @@ namespace LansaVex.Engine
     {
         private ScriptEngine _py;
         private ScriptScope _boot;
-        private readonly Dictionary<string, Microsoft.Scripting.Hosting.CompiledCode> _hookCode = new Dictionary<string, Microsoft.Scripting.Hosting.CompiledCode>();
+        private readonly Dictionary<string, CompiledCode> _hookCode = new Dictionary<string, CompiledCode>();
         private readonly Dictionary<string, DateTime> _hookErro = new Dictionary<string, DateTime>();
         private string _base, _ext;
         private Stream _out;
